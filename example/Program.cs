@@ -24,9 +24,10 @@ do
     {
         Console.WriteLine($"bullet at {bullet.transform.position} velocity {bullet.GetComponent<Rigidbody>().velocity}");
     }
-    for (; shown < scene.Lines.Length; shown++)
+    foreach (TextMeshProUGUI text in scene.Lines[shown..])
     {
-        Console.WriteLine($"chat {scene.Lines[shown].color}: {scene.Lines[shown].text}");
+        Console.WriteLine($"chat {text.color}: {text.text}");
+        shown++;
     }
     Console.WriteLine($"network {(scene.Network.IsHost ? "host" : scene.Network.IsClient ? "client" : "off")}, lobby {scene.Steam.CurrentLobby?.Id.Value}");
 }
