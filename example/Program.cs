@@ -16,9 +16,10 @@ string line;
 do
 {
     scene.Run(line = Console.ReadLine() ?? "quit");
-    if (scene.Player != null)
+    PlayerScript player = scene.Player;
+    if (player != null)
     {
-        Console.WriteLine($"player at {scene.Player.transform.position} facing {scene.Player.transform.eulerAngles.y:F0}");
+        Console.WriteLine($"player at {player.transform.position} facing {player.transform.eulerAngles.y:F0}");
     }
     foreach (BulletScript bullet in scene.Bullets)
     {
