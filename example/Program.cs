@@ -1,4 +1,4 @@
-// The start does Unity's part: Scene builds the scene in code and runs README.md's lines as frames.
+// The start: Scene builds the game's scene in code, and each typed line runs as frames.
 using System.Reflection;
 using Cinemachine;
 using Netcode.Transports.Facepunch;
@@ -16,10 +16,9 @@ string line;
 do
 {
     scene.Run(line = Console.ReadLine() ?? "quit");
-    PlayerScript player = scene.Player;
-    if (player != null)
+    if (scene.Player?.transform is Transform player)
     {
-        Console.WriteLine($"player at {player.transform.position} facing {player.transform.eulerAngles.y:F0}");
+        Console.WriteLine($"player at {player.position} facing {player.eulerAngles.y:F0}");
     }
     foreach (BulletScript bullet in scene.Bullets)
     {
@@ -43,7 +42,7 @@ public class Scene
     public readonly CinemachineFreeLook FreeLook;
     public readonly SteamCallbacksManager Steam;
     public readonly TMP_InputField Field;
-    private readonly GameObject mainCamera;
+    private readonly GameObject mainCamera, container;
 
     public Scene()
     {
@@ -71,7 +70,7 @@ public class Scene
         message.AddComponent<TextMeshProUGUI>();
         ChatManager chat = new GameObject().AddComponent<ChatManager>();
         Set(chat, "Scrollbar", new GameObject().AddComponent<Scrollbar>());
-        Set(chat, "_messagesContainer", new GameObject());
+        Set(chat, "_messagesContainer", container = new GameObject());
         Set(chat, "_messageInputField", Field);
         Set(chat, "_systemTextcolor", SystemColor);
         Set(chat, "_playerTextcolor", PlayerColor);
@@ -84,7 +83,7 @@ public class Scene
 
     public PlayerScript Player => UnityEngine.Object.FindObjectsOfType<PlayerScript>().FirstOrDefault();
     public BulletScript[] Bullets => UnityEngine.Object.FindObjectsOfType<BulletScript>();
-    public TextMeshProUGUI[] Lines => UnityEngine.Object.FindObjectsOfType<TextMeshProUGUI>();
+    public TextMeshProUGUI[] Lines => container.transform.Cast<Transform>().Select(t => t.GetComponent<TextMeshProUGUI>()).ToArray();
 
     public void Run(string line)
     {

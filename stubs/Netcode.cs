@@ -33,7 +33,7 @@ public class NetworkObject : MonoBehaviour
 
     public void Spawn() => IsSpawned = true;
 
-    public void Despawn(bool destroy = true)
+    public void Despawn(bool destroy)
     {
         IsSpawned = false;
         if (destroy)

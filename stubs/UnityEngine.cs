@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: no drawing, no physics, a flat floor at y = 0. Engine runs the frames.
+// Stand-in for the Unity engine: no drawing or physics, a flat floor at y = 0; Engine runs frames.
+using System.Collections;
 using System.Reflection;
 using N = System.Numerics;
 
@@ -14,11 +15,11 @@ public class Object
 
     public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation) => Instantiate(original, null, position, rotation);
 
-    // Copies the components but the Transform, with their fields; there is no hierarchy.
+    // Copies the components but the Transform, with their fields.
     public static GameObject Instantiate(GameObject original, Transform parent, Vector3 position = default, Quaternion rotation = default)
     {
         GameObject copy = new GameObject();
-        (copy.transform.position, copy.transform.rotation) = (position, rotation);
+        (copy.transform.position, copy.transform.rotation, copy.transform.parent) = (position, rotation, parent);
         foreach (Component component in original.components.Skip(1))
         {
             copy.Attach((Component)component.MemberwiseClone());
@@ -93,12 +94,14 @@ public class MonoBehaviour : Component
     internal bool started;
 }
 
-public class Transform : Component
+public class Transform : Component, IEnumerable
 {
     public Vector3 position;
     public Quaternion rotation;
+    public Transform parent;
     public Vector3 eulerAngles => rotation.eulerAngles;
     public Vector3 forward => rotation * Vector3.forward;
+    public IEnumerator GetEnumerator() => Engine.scene.Select(g => g.transform).Where(t => t.parent == this).GetEnumerator();
 }
 
 public record struct Vector3(float x, float y, float z)
@@ -110,7 +113,7 @@ public record struct Vector3(float x, float y, float z)
     public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 }
 
-// Kept as the Euler angles it was made from, in degrees: Unity turns z, then x, then y.
+// Kept as Euler angles in degrees: Unity turns z, then x, then y.
 public struct Quaternion
 {
     public Vector3 eulerAngles { get; private set; }
@@ -151,7 +154,7 @@ public enum KeyCode
     Return
 }
 
-// Answers from what Engine.Step holds: an axis or "-" and an axis, "Mouse" and a button, a KeyCode.
+// The frame's input: an axis or "-" and an axis, "Mouse" and a button, a KeyCode.
 public static class Input
 {
     internal static string[] held = [];
@@ -215,7 +218,7 @@ public static class Engine
     public static void Step(float deltaTime, params string[] input)
     {
         (Time.deltaTime, Input.held) = (deltaTime, input);
-        foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>().Where(b => !b.destroyed))
+        foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
         {
             if (!behaviour.started)
             {

@@ -1,4 +1,4 @@
-// One test a job on a fresh scene, driven by the example's lines; one at a time, as Unity's state is static.
+// One test a job, each on a fresh scene; one at a time, as Unity's state is static.
 using Steamworks;
 using Steamworks.Data;
 using UnityEngine;
