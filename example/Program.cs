@@ -1,4 +1,4 @@
-// The start: Scene builds the game's scene in code, and each typed line runs as frames.
+// The start: builds the scene in code; each typed line runs as frames.
 using System.Reflection;
 using Cinemachine;
 using Netcode.Transports.Facepunch;

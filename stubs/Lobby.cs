@@ -21,7 +21,6 @@ public struct Lobby(SteamId id)
 
     public void SetData(string key, string value) => data[key] = value;
 
-    // From the local user: the system's.
     public void SendChatString(string message)
     {
         if (data != null)

@@ -47,3 +47,7 @@ public class NetworkBehaviour : MonoBehaviour
 {
     public bool IsOwner => GetComponent<NetworkObject>().IsSpawned;
 }
+
+public class ServerRpcAttribute : Attribute
+{
+}

@@ -1,4 +1,4 @@
-// One test a job, each on a fresh scene; one at a time, as Unity's state is static.
+// Unity's state is static: one test at a time.
 using Steamworks;
 using Steamworks.Data;
 using UnityEngine;

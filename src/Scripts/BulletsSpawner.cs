@@ -15,10 +15,16 @@ public class BulletsSpawner : NetworkBehaviour
         }
         if (Input.GetMouseButtonDown(1))
         {
-            GameObject bullet = Instantiate(BullerPrefab, transform.position, transform.rotation);
-            bullet.GetComponent<NetworkObject>().Spawn();
-            bullet.GetComponent<Rigidbody>().velocity = transform.forward * speed;
+            ShootServerRpc();
         }
         
+    }
+
+    [ServerRpc]
+    private void ShootServerRpc()
+    {
+        GameObject bullet = Instantiate(BullerPrefab, transform.position, transform.rotation);
+        bullet.GetComponent<NetworkObject>().Spawn();
+        bullet.GetComponent<Rigidbody>().velocity = transform.forward * speed;
     }
 }
