@@ -59,7 +59,7 @@ public class ChatManager : MonoBehaviour
         Scrollbar.value = 0;
     }
 
-    private void SendPlayerMessag(string msg, Steamworks.Friend friend)
+    private void SendPlayerMessage(string msg, Steamworks.Friend friend)
     {
         var _message = Instantiate(_messagePrefab, _messagesContainer.transform);
         _message.GetComponent<TextMeshProUGUI>().text = friend.Name + ": " + msg;
@@ -74,7 +74,7 @@ public class ChatManager : MonoBehaviour
 
     private void OnGameMessageReceived(Steamworks.Data.Lobby lobby, Steamworks.Friend friend, string msg)
     {
-        SendPlayerMessag(msg, friend);
+        SendPlayerMessage(msg, friend);
     }
 
     private void OnLobbyInvite(Steamworks.Friend friend, Steamworks.Data.Lobby lobby)
