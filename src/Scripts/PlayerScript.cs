@@ -19,7 +19,7 @@ public class PlayerScript : NetworkBehaviour
     public LayerMask groundMask;
     public LayerMask climbLayerMask;
     private bool isCrouching;
-    float climgingRayLength = 1f;
+    float climbingRayLength = 1f;
     private Transform cam;
     float turnSmoothness = 0.1f;
     
